@@ -53,16 +53,16 @@ namespace NetSDK
         {
             lpDeviceInfo = new NET_DEVICEINFO();
             error = 1;
-            string[] linhas;
+            string[] linhas, dvr;
             try
             {
                 linhas = File.ReadAllLines(Environment.GetEnvironmentVariable("NETSDK_DVR"));
+                dvr = linhas[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
             }
             catch (Exception)
             {
                 return 0;
             }
-            string[] dvr = linhas.Length > 0 ? linhas[0].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
             if (dvr.Length < 7 || dvr[0] != pchDVRIP || dvr[1] != wDVRPort.ToString() || dvr[2] != pchUserName || dvr[3] != pchPassword)
             {
                 return 0;
