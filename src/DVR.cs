@@ -60,9 +60,9 @@ namespace eDVRSharp
         {
             try
             {
-                int num = numCam;
-                // The buffer holds numCam records, one per channel count, not per expected file,
-                // so a channel with more files than that is cut to the buffer size.
+                // The buffer holds up to 1000 records, the channel's files in the window, not one
+                // per channel of the recorder.
+                int num = 1000;
                 int nMaxlen = num * Marshal.SizeOf(typeof(NetSDK.NET_RECORDFILE_INFO));
                 int outtotalCount = 0;
                 NetSDK.NET_RECORDFILE_INFO[] files = new NetSDK.NET_RECORDFILE_INFO[num];

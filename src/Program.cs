@@ -93,12 +93,14 @@ namespace eDVRSharp
                             }
                         }
                     }
+                    NETClient.NETLogout(c_DVR.LoginID);
                 }
                 else
                 {
                     Log.WriteLine("Desligado");
                     Console.Write("Desligado \r\n");
                 }
+                NETClient.NETCleanup();
             }
             else
             {

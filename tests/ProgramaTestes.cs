@@ -62,7 +62,7 @@ namespace eDVRSharp.Tests
         }
 
         [Fact]
-        public void ProcurarVideosDevolveArquivosDoCanalAteNumCam()
+        public void ProcurarVideosDevolveTodosOsArquivosDoCanalMesmoAlemDeNumCam()
         {
             string arquivo = Path.GetTempFileName();
             File.WriteAllText(arquivo, "127.0.0.1 37777 admin senha 2 1 3\n1 " + Hora(-9) + " " + Hora(-8) + " 100\n0 " + Hora(-7) + " " + Hora(-6) + " 200\n1 "
@@ -71,7 +71,7 @@ namespace eDVRSharp.Tests
             DVR c_DVR = new DVR("127.0.0.1", 37777, "admin", "senha");
             Assert.True(c_DVR.Conectar() > 0);
             List<Videos> vlstVideo = c_DVR.ProcurarVideos(1, DateTime.Now.AddMinutes(-10), DateTime.Now);
-            Assert.Equal(new[] { "100", "300" }, vlstVideo.Select(video => video.Tamanho));
+            Assert.Equal(new[] { "100", "300", "400" }, vlstVideo.Select(video => video.Tamanho));
             Assert.All(vlstVideo, video => Assert.Equal("1", video.Canal));
         }
     }

@@ -75,6 +75,17 @@ namespace NetSDK
             return ultimoLogin;
         }
 
+        public static bool NETLogout(int lLoginID)
+        {
+            return logins.Remove(lLoginID);
+        }
+
+        public static void NETCleanup()
+        {
+            disConnect = null;
+            logins.Clear();
+        }
+
         public static bool NETQueryRecordFile(int lLoginID, int nChannelId, RECORD_FILE_TYPE nRecordFileType, DateTime tmStart, DateTime tmEnd, string pchCardid, ref NET_RECORDFILE_INFO[] nriFileinfo, int maxlen, ref int filecount, int waittime, bool bTime)
         {
             if (!logins.TryGetValue(lLoginID, out string[] linhas))
