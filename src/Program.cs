@@ -48,9 +48,9 @@ namespace eDVRSharp
                     DataFim = default(DateTime);
                     // The search window runs from ten minutes ago to one minute ago, e.g. at 12:00
                     // it covers 11:50 to 11:59.
-                    TimeSpan timeInicor = new TimeSpan(0, 10, 0);
+                    TimeSpan timeInicio = new TimeSpan(0, 10, 0);
                     TimeSpan timeFim = new TimeSpan(0, 1, 0);
-                    DataInicio = DateTime.Now.Subtract(timeInicor);
+                    DataInicio = DateTime.Now.Subtract(timeInicio);
                     DataFim = DateTime.Now.Subtract(timeFim);
                     CultureInfo culture = new CultureInfo("pt-BR");
                     string sDataInicio = DataInicio.ToString("dd/MM/yyyy HH:mm:ss", culture);
@@ -109,10 +109,10 @@ namespace eDVRSharp
                     Ping c_Ping = new Ping();
                     // One second timeout; a timeout gives a non-success status and is logged as
                     // off.
-                    PingReply PingReplay = c_Ping.Send(Endereco, 1000);
-                    if (PingReplay != null)
+                    PingReply PingResposta = c_Ping.Send(Endereco, 1000);
+                    if (PingResposta != null)
                     {
-                        if (PingReplay.Status == System.Net.NetworkInformation.IPStatus.Success)
+                        if (PingResposta.Status == System.Net.NetworkInformation.IPStatus.Success)
                         {
                             Log.WriteLine("Ligado");
                             Console.WriteLine("Ligado \r\n");
