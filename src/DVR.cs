@@ -36,7 +36,6 @@ namespace eDVRSharp
                 NetSDK.NETClient.NETInit(disConnect, IntPtr.Zero);
                 NetSDK.NETClient.NETSetEncoding((NetSDK.LANGUAGE_ENCODING)936);
                 NetSDK.NET_DEVICEINFO m_DeviceInfo = new NetSDK.NET_DEVICEINFO();
-                blnLogin = 0;
                 // The port goes through ushort, so a value above 65535 throws and is reported as a
                 // failed connection.
                 LoginID = NetSDK.NETClient.NETLogin(Endereco, ushort.Parse(Porta.ToString()), Usuario, Senha, out m_DeviceInfo, out blnLogin);

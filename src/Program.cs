@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using NetSDK;
 using System.IO;
-using System.Globalization;
 using System.Net.NetworkInformation;
 
 namespace eDVRSharp
@@ -44,17 +43,12 @@ namespace eDVRSharp
                     Console.Write("Ligado \r\n");
                     List<Videos> vlstVideo = null;
                     DateTime DataInicio, DataFim;
-                    DataInicio = default(DateTime);
-                    DataFim = default(DateTime);
                     // The search window runs from ten minutes ago to one minute ago, e.g. at 12:00
                     // it covers 11:50 to 11:59.
                     TimeSpan timeInicio = new TimeSpan(0, 10, 0);
                     TimeSpan timeFim = new TimeSpan(0, 1, 0);
                     DataInicio = DateTime.Now.Subtract(timeInicio);
                     DataFim = DateTime.Now.Subtract(timeFim);
-                    CultureInfo culture = new CultureInfo("pt-BR");
-                    string sDataInicio = DataInicio.ToString("dd/MM/yyyy HH:mm:ss", culture);
-                    string sDataFim = DataFim.ToString("dd/MM/yyyy HH:mm:ss", culture);
                     // Channels 0 to 7 are always checked, whatever channel count the recorder
                     // reports.
                     for (int c = 0; c < 8; c++)
